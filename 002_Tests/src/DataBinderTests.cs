@@ -174,8 +174,7 @@ namespace Tests
             foo.Next.Next.Property = value;
             Bind<string>(s => Property = s, () => foo.Next.Next.Property);
 
-            // The assertion reads the source chain back, not the bound Property.
-            Assert.AreEqual(value, foo.Next.Next.Property);
+            Assert.AreEqual(value, Property);
         }
 
         [TestCase("FooBar")]
@@ -186,7 +185,7 @@ namespace Tests
 
             foo.Next.Next.Property = newValue;
 
-            Assert.AreEqual(newValue, foo.Next.Next.Property);
+            Assert.AreEqual(newValue, Property);
         }
 
         /// <summary>
@@ -202,7 +201,7 @@ namespace Tests
             other.Property = newValue;
             foo.Next.Next = other;
 
-            Assert.AreEqual(newValue, foo.Next.Next.Property);
+            Assert.AreEqual(newValue, Property);
         }
 
         /// <summary>
@@ -219,7 +218,21 @@ namespace Tests
             foo.Next.Next = other;
             other.Property = newValue;
 
-            Assert.AreEqual(newValue, foo.Next.Next.Property);
+            Assert.AreEqual(newValue, Property);
+        }
+
+        /// <summary>
+        /// A source reached through a conversion, not a plain member chain, must be watched too.
+        /// </summary>
+        [TestCase("FooBar")]
+        public void Refreshes_When_Property_Of_Converted_Object_Changes(string newValue)
+        {
+            object boxed = new Foo();
+            Bind<string>(s => Property = s, () => ((Foo)boxed).Property);
+
+            ((Foo)boxed).Property = newValue;
+
+            Assert.AreEqual(newValue, Property);
         }
 
         [TestCase("FooBar")]
@@ -375,6 +388,23 @@ namespace Tests
 
             Assert.AreEqual(1, count);
         }
+
+        /// <summary>
+        /// Each refresh re-wires the sources, so a later change must still call the setter once.
+        /// </summary>
+        [Test]
+        public void Refreshes_Only_Once_After_Earlier_Refresh()
+        {
+            var foo = new Foo();
+            var count = 0;
+            Bind<string>(s => count++, () => foo.Property);
+
+            foo.Property = "first";
+            count = 0;
+            foo.Property = "second";
+
+            Assert.AreEqual(1, count);
+        }
         
         /// <summary>
         /// The binding must not keep the setter's target alive. Setting other to null leaves the
@@ -427,6 +457,18 @@ namespace Tests
         {
             var foo = new Foo();
             Bind<string>(s => Property = s, () => foo.Next == null ? "" : foo.Next.Property);
+
+            Assert.AreEqual("", Property);
+        }
+
+        /// <summary>
+        /// A chain must not be followed past a null link that the condition guards.
+        /// </summary>
+        [Test]
+        public void Binding_Can_Contain_Condition_Over_Null_Link_Of_Chain()
+        {
+            var foo = new Foo();
+            Bind<string>(s => Property = s, () => foo.Next == null ? "" : foo.Next.Next.Property);
 
             Assert.AreEqual("", Property);
         }
