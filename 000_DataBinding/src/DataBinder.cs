@@ -46,16 +46,21 @@ namespace DataBinding
             }
 
             /// <summary>
-            /// Re-wires the sources as the expression reaches them now, then sets the new value.
+            /// Re-wires the sources as the expression reaches them now, then sets the new value. A
+            /// source that stays keeps its handler, and its place among the source's handlers.
             /// </summary>
             public void Refresh()
             {
-                foreach (var source in _sources.Keys) source.PropertyChanged -= OnSourceChanged;
+                var previous = new HashSet<INotifyPropertyChanged>(
+                    _sources.Keys, ReferenceEqualityComparer.Instance);
                 _sources.Clear();
 
                 Visit(_body);
 
-                foreach (var source in _sources.Keys) source.PropertyChanged += OnSourceChanged;
+                foreach (var source in previous)
+                    if (!_sources.ContainsKey(source)) source.PropertyChanged -= OnSourceChanged;
+                foreach (var source in _sources.Keys)
+                    if (!previous.Contains(source)) source.PropertyChanged += OnSourceChanged;
 
                 _setter(_getter());
             }
