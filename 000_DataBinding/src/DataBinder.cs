@@ -76,7 +76,8 @@ namespace DataBinding
             {
                 if (node.Expression != null && Evaluate(node.Expression) is INotifyPropertyChanged source)
                 {
-                    if (!_sources.TryGetValue(source, out var names)) _sources[source] = names = new HashSet<string>();
+                    if (!_sources.TryGetValue(source, out var names))
+                        _sources[source] = names = new HashSet<string>();
                     names?.Add(node.Member.Name);
                 }
                 return base.VisitMember(node);
